@@ -111,19 +111,23 @@ namespace Torrimex.Toolkit.DisposableBase
 		{
 			// Within this instance all of the member fields should be checked for
 			// inheritance from IDisposable.
-			FieldInfo[] fields = obj.GetType().GetFields(BindingFlags.Public    |   // include all access levels
-														 BindingFlags.NonPublic |
-														 BindingFlags.Instance);  // only instance fields are of interest
-
-			// GetFields on the runtime type does not return private fields declared in base
-			// classes, so markings on those are not seen here.
-			foreach (FieldInfo field in fields)
+			// Private fields of a base class are returned only by that class itself, so each type
+			// up the hierarchy is read, with DeclaredOnly so that no field is read twice.
+			for (Type type = obj.GetType(); type != null; type = type.BaseType)
 			{
-				// only apply disposable fields
-				if(Attribute.IsDefined(field, typeof(DisposableAttribute)))
+				FieldInfo[] fields = type.GetFields(BindingFlags.Public    |   // include all access levels
+													BindingFlags.NonPublic |
+													BindingFlags.DeclaredOnly |
+													BindingFlags.Instance);  // only instance fields are of interest
+
+				foreach (FieldInfo field in fields)
 				{
-					Object member = field.GetValue(obj);
-					DisposeObject(member);
+					// only apply disposable fields
+					if(Attribute.IsDefined(field, typeof(DisposableAttribute)))
+					{
+						Object member = field.GetValue(obj);
+						DisposeObject(member);
+					}
 				}
 			}
 		}

@@ -25,6 +25,25 @@ namespace Torrimex.Toolkit.DisposableBase.Tests
 			public Probe _Unmarked = new Probe();
 		}
 
+		private class Account : DisposableBase
+		{
+			[Disposable] private Probe _File;
+			[Disposable] protected Probe _Socket;
+
+			public Account(Probe file, Probe socket)
+			{
+				_File = file;
+				_Socket = socket;
+			}
+		}
+
+		private class Savings : Account
+		{
+			public Savings(Probe file, Probe socket) : base(file, socket)
+			{
+			}
+		}
+
 		private class Plain
 		{
 			[Disposable] public Probe _Marked = new Probe();
@@ -70,6 +89,18 @@ namespace Torrimex.Toolkit.DisposableBase.Tests
 			Assert.Equal(1, kept);
 			Assert.Equal(0, removed);
 			Assert.Equal(1, holder._Marked.Count);
+		}
+
+		[Fact]
+		public void DisposeReachesBaseClassPrivateAndProtectedFieldsOnce()
+		{
+			Probe file = new Probe();
+			Probe socket = new Probe();
+
+			new Savings(file, socket).Dispose();
+
+			Assert.Equal(1, file.Count);
+			Assert.Equal(1, socket.Count);
 		}
 
 		[Fact]
