@@ -92,10 +92,10 @@ namespace Torrimex.Toolkit.DisposableBase
 						_DisposedHandler(this, EventArgs.Empty);
 					}
 				}
-			}
 
-			// Cleanup instance resources
-			DisposeFields(this);
+				// Cleanup instance resources; they are managed objects, so Dispose(false) from a finalizer leaves them
+				DisposeFields(this);
+			}
 		}
 
 		/// <summary>
