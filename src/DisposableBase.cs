@@ -171,10 +171,6 @@ namespace Torrimex.Toolkit.DisposableBase
 						DisposeObject(item);
 					}
 				}
-				else
-				{
-					member = null;
-				}
 			}
 		}
 	}
